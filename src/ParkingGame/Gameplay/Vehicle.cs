@@ -1,0 +1,62 @@
+using UnityEngine;
+
+namespace ParkingGame.Gameplay
+{
+	/// <summary>
+	/// The player's car as the game sees it: its body, its speed and the way it is driving.
+	/// </summary>
+	[RequireComponent(typeof(Rigidbody))]
+	public class Vehicle : MonoBehaviour
+	{
+		public Rigidbody Rigidbody
+		{
+			get
+			{
+				return GetComponent<Rigidbody>();
+			}
+		}
+
+		/// <summary>
+		/// Speed in units per second, never negative.
+		/// </summary>
+		public float Velocity
+		{
+			get
+			{
+				return Rigidbody.velocity.magnitude;
+			}
+		}
+
+		/// <summary>
+		/// Above zero while the car moves against its facing (reversing), by that speed.
+		/// </summary>
+		public float DrivingDirection
+		{
+			get
+			{
+				return -Vector3.Dot(Rigidbody.velocity, transform.forward);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The player's pedals.
+	/// </summary>
+	public class PlayerInput : MonoBehaviour
+	{
+		private static PlayerInput instance;
+		public static PlayerInput Instance
+		{
+			get
+			{
+				if (instance == null)
+				{
+					instance = FindObjectOfType<PlayerInput>();
+				}
+				return instance;
+			}
+		}
+
+		public float Throttle { get; set; }
+	}
+}

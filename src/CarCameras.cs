@@ -275,6 +275,7 @@ public class CarCameras : MonoBehaviour
 		if (isAnimatingLookFrom)
 		{
 			StopAllCoroutines();
+			isAnimatingLookFrom = false;
 		} 
 
 		if (!isAnimatingLookAt)
@@ -289,6 +290,7 @@ public class CarCameras : MonoBehaviour
 		if (isAnimatingLookAt)
 		{
 			StopAllCoroutines();
+			isAnimatingLookAt = false;
 		}
 
 		if (!isAnimatingLookFrom)

@@ -161,10 +161,6 @@ namespace VehicleHealth {
 			
 			foreach(VehicleType vtype in System.Enum.GetValues(typeof(VehicleType)))
 			{
-				// This clamp uses the default health before this vehicle's remote HEALTH_ override
-				// is applied in the next lines.
-				vehiclesCurrentHealth[vtype] = Mathf.Clamp(GetVehicleCurrentHealthRemote(vtype), 0, GetVehicleDefaultHealth(vtype));
-				
 				string paramName = "HEALTH_"+vtype.ToString().ToUpper ();
 				
 				// Only a positive remote value replaces the default; a missing value or one that
@@ -179,6 +175,9 @@ namespace VehicleHealth {
 				{
 					Debug.Log(">>>>>>>>>> TVP >>>>>>>>  ERROR during overwrite vehicle Default Health : " + paramName);
 				}
+
+				// Clamped to the default that holds after this vehicle's remote HEALTH_ override.
+				vehiclesCurrentHealth[vtype] = Mathf.Clamp(GetVehicleCurrentHealthRemote(vtype), 0, GetVehicleDefaultHealth(vtype));
 			}
 
 			if(PluginManagerUtil.GetRemoteParamIntArray(RemoteParamName.DISABLE_REPAIR_KIT_IN_LEVELS) != null)
@@ -269,7 +268,7 @@ namespace VehicleHealth {
 						vHealth.LoadHealthBar();
 					}
 					
-					VehicleHealthMainMenu vHMenu = FindObjectOfType<VehicleHealthMainMenu>();
+					VehicleHealthEndGameScreen vHMenu = FindObjectOfType<VehicleHealthEndGameScreen>();
 					if(vHMenu != null)
 					{
 						vHMenu.SetupVehicleHealthBar();
@@ -296,7 +295,7 @@ namespace VehicleHealth {
 						VehicleHealthManager.Instance.DamageDisabled();
 					}
 					
-					VehicleHealthMainMenu vHMenu = FindObjectOfType<VehicleHealthMainMenu>();
+					VehicleHealthEndGameScreen vHMenu = FindObjectOfType<VehicleHealthEndGameScreen>();
 					if(vHMenu != null)
 					{
 						vHMenu.DisableHealthBars();
@@ -572,9 +571,9 @@ namespace VehicleHealth {
 		
 		int GetRepairValue(VehicleType vtype, RemoteParamName remoteParamName)
 		{
-			// The amount is read as an int, so with percentage mode on it can only be 0, 1 or
-			// more. A value of 1 repairs to full health: for example, 1 * 45 = 45.
-			float amount = PluginManagerUtil.GetRemoteParameterInt(remoteParamName, 1);
+			// In percentage mode the amount is a share of the default health: 1 repairs to full
+			// health (1 * 45 = 45) and 0.5 repairs half of it.
+			float amount = PluginManagerUtil.GetRemoteParameterFloat(remoteParamName, 1);
 			
 			Debug.Log(">>>>>>>>>> TVP >>>>>>>> REPAIR_AMOUNT TYPE: " + remoteParamName.ToString());
 			Debug.Log(">>>>>>>>>> TVP >>>>>>>> REPAIR_AMOUNT: " + amount);

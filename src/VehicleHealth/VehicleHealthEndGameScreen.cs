@@ -1,4 +1,5 @@
 using UnityEngine;
+using Animations;
 
 namespace VehicleHealth {
 	/// <summary>
@@ -147,9 +148,8 @@ namespace VehicleHealth {
 			VehicleHealthDataManager.Instance.currentVehicleType = currentVehicleType;
 
 			UpdateBarWidth(currentVehicleType);
-			// This runs on every refresh, even when damage is disabled, so it can re-enable a
-			// button that the setup disabled.
-			repairButton.EnableButton = true;
+			// Shown on every refresh unless damage is disabled, which keeps it hidden as set up.
+			repairButton.EnableButton = !VehicleHealthDataManager.Instance.isDemageDisabled;
 		}
 
 		

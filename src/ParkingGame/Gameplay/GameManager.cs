@@ -95,12 +95,14 @@ namespace ParkingGame.Gameplay
 
 		private void StartGame()
 		{
-			IsGameStarted = true;
 			GameState = GameState.Playing;
 			if (GameStarted != null)
 			{
 				GameStarted();
 			}
+			// Set after the event: the recorder's first Recording, raised from GameStarted, comes
+			// before the start, so checkpoints do not reset then.
+			IsGameStarted = true;
 		}
 
 		public void PauseLevel(bool pause)

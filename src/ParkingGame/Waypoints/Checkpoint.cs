@@ -43,12 +43,15 @@ namespace ParkingGame.Waypoints
 			}
 		}
 
+		/// <summary>
+		/// The vehicle is inside the zone; only the active checkpoint has a zone.
+		/// </summary>
 		public bool IsInFinishZone
 		{
 			get
 			{
 				Vehicle vehicle = GameManager.Instance.Vehicle;
-				if (vehicle == null)
+				if (vehicle == null || !isActive)
 				{
 					return false;
 				}

@@ -24,7 +24,7 @@ public class GameFinishMonitor : MonoBehaviour
 
 	void HandleWaypointVisited(Waypoint waypoint, bool visitedAll)
 	{
-		if (WaypointManager.Instance.VisitedAll && !finished)
+		if (visitedAll && !finished)
 		{
 			finished = true;
 			GameManager.Instance.PlayEndGameAnimation();

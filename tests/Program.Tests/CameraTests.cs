@@ -19,10 +19,7 @@ public class CameraTests : SceneTest
 	static CarCameras Rig(out GameManager g)
 	{
 		g = Level();
-		Add<CameraSettingsManager>();
-		var rig = new GameObject("Rig");
-		new GameObject("Cam").AddComponent<Camera>().transform.SetParent(rig.transform);
-		var c = rig.AddComponent<CarCameras>();
+		var c = CarRig();
 		c.target = Object.FindObjectOfType<Vehicle>().transform;
 		return c;
 	}

@@ -36,12 +36,7 @@ public class CheckpointTests : SceneTest
 		game = Level();
 		game.EndGameAnimationStarted += () => ended++;
 		car = UnityEngine.Object.FindObjectOfType<Vehicle>();
-		Add<CameraSettingsManager>();
-		GameObject rig = new GameObject("CarCameras");
-		rig.SetActive(false);
-		new GameObject("Camera").AddComponent<Camera>().transform.SetParent(rig.transform);
-		rig.AddComponent<CarCameras>().target = car.transform;
-		rig.SetActive(true);
+		CarRig().target = car.transform;
 		Add<WaypointManager>();
 		Add<WaypointArrow>().arrow = arrow = new GameObject("Arrow");
 		button = Add<exSprite>();

@@ -38,14 +38,6 @@ public class PerformanceTests : SceneTest
 			new Row.ShaderQualityPair { devicePerformance = C.Slow, changeToShader = Shader.Find("Mobile/Diffuse") } },
 		shaderDeviceTypePair = new[] { new Row.ShaderDeviceTypePair { deviceType = iOSDeviceType.iPhone6, changeToShader = Shader.Find("iOS/Diffuse") } } } };
 
-	static CarCameras Rig()
-	{
-		Add<CameraSettingsManager>();
-		GameObject rig = new GameObject("CarCameras");
-		new GameObject("Camera").AddComponent<Camera>().transform.SetParent(rig.transform);
-		return rig.AddComponent<CarCameras>();
-	}
-
 	static T Child<T>(Component parent) where T : Component
 	{
 		T c = Add<T>();
@@ -197,7 +189,7 @@ public class PerformanceTests : SceneTest
 	public void TrafficCarLightsFollowVisibility()
 	{
 		Level("CityNight");
-		Rig();
+		CarRig();
 		D.SetPerformanceClass(C.Fast);
 		CarLightsController car = Add<CarLightsController>();
 		car.isTrafficCar = true;
@@ -226,7 +218,7 @@ public class PerformanceTests : SceneTest
 	public void HeadlightFlares(string scenery, C cls, bool on)
 	{
 		Level(scenery);
-		Rig().distance = 10f;
+		CarRig().distance = 10f;
 		D.SetPerformanceClass(cls);
 		CarLightFlare car = Add<CarLightFlare>();
 		car.brightnessMultiplier = 2f;

@@ -58,6 +58,17 @@ public abstract class SceneTest
 	}
 
 	/// <summary>
+	/// The camera manager and a CarCameras rig with its child camera.
+	/// </summary>
+	protected static CarCameras CarRig()
+	{
+		Add<ParkingGame.Cameras.CameraSettingsManager>();
+		GameObject rig = new GameObject("CarCameras");
+		new GameObject("Camera").AddComponent<Camera>().transform.SetParent(rig.transform);
+		return rig.AddComponent<CarCameras>();
+	}
+
+	/// <summary>
 	/// The level's settings, GameManager, recorder, pedals and the player's car at the origin.
 	/// </summary>
 	protected static GameManager Level(string scenery = "CityDay", GameDifficulty difficulty = GameDifficulty.Normal)

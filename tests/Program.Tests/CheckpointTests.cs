@@ -138,9 +138,18 @@ public class CheckpointTests : SceneTest
 	public void LastCheckpointEndsTheGameOnceWithOrWithoutMonitor(bool monitor)
 	{
 		Scene(monitor);
+		int opened = 0;
+		Add<MenuManager>().MenuOpen += m => opened += m.name == "EndGameMenu" ? 1 : 0;
+		Add<MenuWindow>("EndGameMenu");
 		Cp<A>(0, 0f, (cp, x) => cp.checkpointTime = 1f);
-		Engine.Run(2f);
+		Cp<A>(1, 0f, (cp, x) => cp.checkpointTime = 1f);
+		Engine.Run(3f);
+		Assert.Equal(2, WaypointManager.Instance.ActiveWaypointIndex);
 		Assert.Equal(1, ended);
+		Assert.Equal(1, opened);
+		game.Restart();
+		game.PlayEndGameAnimation();
+		Assert.Equal(2, ended);
 	}
 
 	[Fact]
@@ -244,6 +253,8 @@ public class CheckpointTests : SceneTest
 		Assert.Equal(0, WaypointManager.Instance.ActiveWaypointIndex);
 		Engine.Run(0.2f);
 		Assert.Equal(1, WaypointManager.Instance.ActiveWaypointIndex);
+		Assert.Equal(1f, p.customCheckpoint._progress);
+		Assert.Equal(1f, p.progress);
 		Assert.InRange(Vector3.Angle(walker.transform.forward, -walker.transform.position), 0f, 5f);
 		Assert.True(Is(walker, "idleWithPizza") && box.activeSelf && arrow.activeSelf);
 

@@ -55,6 +55,7 @@ namespace ParkingGame.Gameplay
 			}
 		}
 
+		private bool levelEnded;
 		private Vector3 vehicleStartPosition;
 		private Quaternion vehicleStartRotation;
 
@@ -122,11 +123,24 @@ namespace ParkingGame.Gameplay
 			GameState = GameState.Playing;
 		}
 
+		/// <summary>
+		/// Ends the level: only the first call raises EndGameAnimationStarted and opens the end-game
+		/// menu, as every CustomCheckpoint calls it when the last waypoint is visited.
+		/// </summary>
 		public void PlayEndGameAnimation()
 		{
+			if (levelEnded)
+			{
+				return;
+			}
+			levelEnded = true;
 			if (EndGameAnimationStarted != null)
 			{
 				EndGameAnimationStarted();
+			}
+			if (MenuManager.Instance != null)
+			{
+				MenuManager.Instance.OpenMenu("EndGameMenu", false);
 			}
 		}
 
@@ -141,6 +155,7 @@ namespace ParkingGame.Gameplay
 			}
 
 			ElapsedTime = 0f;
+			levelEnded = false;
 			if (GameRestart != null)
 			{
 				GameRestart();

@@ -39,7 +39,7 @@ namespace ParkingGame.Waypoints
 		{
 			get
 			{
-				return Mathf.Max(0f, checkpointTime - parkedTime);
+				return checkpointTime - parkedTime;
 			}
 		}
 

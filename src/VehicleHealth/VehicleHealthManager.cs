@@ -36,48 +36,4 @@ namespace VehicleHealth
 			lifeBar_silver.gameObject.SetActive(false);
 		}
 	}
-
-	/// <summary>
-	/// The button that opens the repair offers.
-	/// </summary>
-	public class RepairButton : MonoBehaviour
-	{
-		public bool EnableButton
-		{
-			set
-			{
-				gameObject.SetActive(value);
-			}
-		}
-	}
-
-	/// <summary>
-	/// Repairs the vehicle with one repair kit and closes its menu.
-	/// </summary>
-	public class RepairKitButtonCommand : ButtonCommand
-	{
-		protected override void HandlePressed(Button button)
-		{
-			base.HandlePressed(button);
-			VehicleHealthDataManager.Instance.RepairKitCount--;
-			VehicleHealthDataManager.Instance.RepairVehice(RemoteParamName.REPAIR_AMOUNT_REPAIR_KIT);
-			MenuManager.Instance.CloseMenu(GetComponentInParent<MenuWindow>().name);
-		}
-	}
-
-	/// <summary>
-	/// Repairs the vehicle for cost coins and closes its menu.
-	/// </summary>
-	public class RepairForCoinsButtonCommand : ButtonCommand
-	{
-		public int cost;
-
-		protected override void HandlePressed(Button button)
-		{
-			base.HandlePressed(button);
-			IAP.StoreManager.Instance.CurrencyCount -= cost;
-			VehicleHealthDataManager.Instance.RepairVehice(RemoteParamName.REPAIR_AMOUNT_COINS);
-			MenuManager.Instance.CloseMenu(GetComponentInParent<MenuWindow>().name);
-		}
-	}
 }

@@ -1,13 +1,6 @@
 using UnityEngine;
 
 /// <summary>
-/// A menu of the game; its object's name is the menu's name.
-/// </summary>
-public class MenuWindow : MonoBehaviour
-{
-}
-
-/// <summary>
 /// Opens and closes the scene's menus by name and reports it.
 /// </summary>
 public class MenuManager : MonoBehaviour

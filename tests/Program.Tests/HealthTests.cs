@@ -19,7 +19,7 @@ public class HealthTests : SceneTest
 	exSpriteFont pct;
 	ParticleSystem[] smoke = new ParticleSystem[3];
 	ParticleSystem fog;
-	Button kit, coins;
+	Button kit, coins, watch, close;
 	GameObject video, use, buy, dbl, ind, icon, bkg, img;
 	RepairButton repair;
 
@@ -79,11 +79,13 @@ public class HealthTests : SceneTest
 		RepairForCoinsButtonCommand c = Go("Coins", w).AddComponent<RepairForCoinsButtonCommand>();
 		kit = k.GetComponent<Button>();
 		coins = c.GetComponent<Button>();
+		watch = Go("Video", w).AddComponent<RepairForVideoButtonCommand>().GetComponent<Button>();
+		close = Go("Close", w).AddComponent<CloseMenuButtonCommand>().GetComponent<Button>();
 		GameObject images = Go("Images", w);
 		img = Go("Toyota_Camry", images.transform);
 		Go("Honda_CRV", images.transform);
 		Set(w.gameObject.AddComponent<RepairVehicleMenu>(), "repairKitButton", k, "repairForCoinsButton", c,
-			"repairForVideoButton", video = Go("Video", w), "repairKit_buy", buy = Go("Buy", w), "repairKit_use", use = Go("Use", w),
+			"repairForVideoButton", video = watch.gameObject, "repairKit_buy", buy = Go("Buy", w), "repairKit_use", use = Go("Use", w),
 			"doubleHealthButton", dbl = Go("Double", w), "indestructibleButton", ind = Go("Ind", w),
 			"imagesParent", images.transform, "particleSmoke", new[] { fog = Add<ParticleSystem>() });
 
@@ -358,6 +360,34 @@ public class HealthTests : SceneTest
 		Assert.Equal(useKit ? 1 : 0, changed);
 		Assert.Equal(useKit ? 150 : 50, Store.CurrencyCount);
 		Assert.Contains("Repair_Kit_menu__REPAIR_WITH_" + name + "__", PluginManager.LoggedEvents);
+		Assert.False(fog.isPlaying);
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void VideoButtonRepairsAndRewindsOnlyWithAnAd(bool ad)
+	{
+		PluginManager.RemoteParameters["REPAIR_AMOUNT_VIDEO"] = "0.5";
+		VideoAdRequest.AvailableForTest = ad;
+		Scene();
+		Engine.Run(2f);
+		crash.CrashWithRewind(2f);
+		watch.Press();
+		Assert.Equal(ad ? 22 : 0, D.GetVehicleCurrentHealth());
+		Assert.Equal(ad, PluginManager.LoggedEvents.Contains("Repair_Kit_menu__REPAIR_WITH_VIDEO__"));
+		Assert.Equal(ad ? Rec.Rewinding : Rec.Recording, State);
+	}
+
+	[Fact]
+	public void CloseButtonResumesTheGameWithHealthUnchanged()
+	{
+		Scene();
+		Engine.Run(2f);
+		crash.CrashWithRewind(2f);
+		close.Press();
+		Assert.Equal(0, D.GetVehicleCurrentHealth());
+		Assert.Equal(Rec.Rewinding, State);
 		Assert.False(fog.isPlaying);
 	}
 

@@ -5,7 +5,7 @@ namespace VehicleHealth
 	/// <summary>
 	/// The button that opens the repair offers.
 	/// </summary>
-	public class RepairButton : MonoBehaviour
+	public class RepairButton : ButtonCommand
 	{
 		public bool EnableButton
 		{
@@ -13,6 +13,12 @@ namespace VehicleHealth
 			{
 				gameObject.SetActive(value);
 			}
+		}
+
+		protected override void HandlePressed(Button button)
+		{
+			base.HandlePressed(button);
+			MenuManager.Instance.OpenMenu("RepairVehicleMenu", true);
 		}
 	}
 }

@@ -438,4 +438,21 @@ public class HealthTests : SceneTest
 		Assert.False(icon.activeSelf);
 		Assert.True(bkg.activeSelf);
 	}
+
+	[Fact]
+	public void EndScreenRepairButtonOpensTheOffersAndTheCoinsRepair()
+	{
+		PluginManager.RemoteParameters["REPAIR_AMOUNT_COINS"] = "0.5";
+		Later(13);
+		Scene();
+		Store.CurrencyCount = 150;
+		Engine.Run(0.6f);
+		game.PlayEndGameAnimation();
+		Assert.Equal("29%", pct.text);
+		repair.GetComponent<Button>().Press();
+		coins.Press();
+		Assert.Equal(35, D.GetVehicleCurrentHealth());
+		Assert.Equal(50, Store.CurrencyCount);
+		Assert.Equal("78%", pct.text);
+	}
 }

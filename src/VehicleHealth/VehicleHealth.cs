@@ -321,6 +321,7 @@ namespace VehicleHealth {
                         else
                         {
                             time_withoutMoving = 0;
+                            time_stopedMoving = -1f;
                         }
 
                         lastPosition = transform.position;

@@ -237,6 +237,19 @@ public class HealthTests : SceneTest
 	}
 
 	[Fact]
+	public void ABriefStopAfterDrivingWithThrottleHeldIsNoCrash()
+	{
+		Scene();
+		Engine.Step();
+		PlayerInput.Instance.Throttle = 1f;
+		body.velocity = new Vector3(0f, 0f, 5f);
+		Engine.Run(4f);
+		body.velocity = Vector3.zero;
+		Engine.Run(1f);
+		Assert.Equal(GameState.Playing, game.GameState);
+	}
+
+	[Fact]
 	public void CrashOpensRepairThenRewindsToBulletTime()
 	{
 		Scene();

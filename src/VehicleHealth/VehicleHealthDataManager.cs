@@ -107,6 +107,10 @@ namespace VehicleHealth {
 		{
 			if(instance == null)instance = this;
 			DontDestroyOnLoad(this);
+			// The upgrade flags are read first, so saved health is clamped to the boosted default
+			// and InstanceInit listeners see them.
+			isHealthBoosterAvalible = PluginAgents.RemotePrefsAgent.GetInt(prefs_isHealthBoosterAvalible, prefUnsavedId) == prefSavedId;
+			isDemageDisabled = PluginAgents.RemotePrefsAgent.GetInt(prefs_isDemageDisabled, prefUnsavedId) == prefSavedId;
 			
 			InitVehicleHealthValuesOverride();
 
@@ -125,12 +129,8 @@ namespace VehicleHealth {
 				}
 			}
 
-			// Listeners on InstanceInit run before the two upgrade flags are read from prefs, so
-			// during that callback both flags may still be false.
 			isInitialized = true;
 			OnInstanceInit();
-			isHealthBoosterAvalible = PluginAgents.RemotePrefsAgent.GetInt(prefs_isHealthBoosterAvalible, prefUnsavedId) == prefSavedId;
-			isDemageDisabled = PluginAgents.RemotePrefsAgent.GetInt(prefs_isDemageDisabled, prefUnsavedId) == prefSavedId;
 		}
 		
 		void ResetAllVehiclesHealth ()

@@ -115,6 +115,18 @@ public class HealthTests : SceneTest
 	}
 
 	[Fact]
+	public void BoostedHealthAndFlagsLoadOnALaterRun()
+	{
+		Later(80);
+		PlayerPrefs.SetInt("isHealthBoosterAvalible", 777);
+		PluginManager.Init();
+		bool seen = false;
+		VehicleHealthDataManager.InstanceInit += () => seen = D.isHealthBoosterAvalible;
+		Assert.Equal(80, D.GetVehicleCurrentHealth(Camry));
+		Assert.True(seen);
+	}
+
+	[Fact]
 	public void RemoteCostKitLevelsAndRepairRules()
 	{
 		PluginManager.RemoteParameters["REPAIR_WITH_COINS_COST"] = "0.5";

@@ -132,10 +132,10 @@ public class CustomCheckpointAnimation_Pizza : CustomCheckpointAnimation {
             }
 
             if (wasThrow) {
-                // This runs every frame while the throw state plays, and each frame queues another
-                // Invoke.
+                // Queued once per throw: the flag is cleared as soon as the call is queued.
                 if (pizzaAnim.GetCurrentAnimatorStateInfo(0).IsName(anim_Throw)) {
                     Invoke("FinishCheckpoint", 2f);
+                    wasThrow = false;
                 }
             }
 

@@ -258,9 +258,11 @@ public class CheckpointTests : SceneTest
 		Assert.InRange(Vector3.Angle(walker.transform.forward, -walker.transform.position), 0f, 5f);
 		Assert.True(Is(walker, "idleWithPizza") && box.activeSelf && arrow.activeSelf);
 
-		p.FinishAnimation(true);
+		p.customCheckpoint.ResetObjectState();
 		Assert.Equal(new Vector3(3f, 0f, 0f), walker.transform.position);
 		Assert.True(Is(walker, "Wait") && !box.activeSelf);
+		Engine.Run(2f);
+		Assert.Equal(20f, p.customCheckpoint.checkpointTime);
 	}
 
 	[Fact]

@@ -149,8 +149,9 @@ public class CarCameras : MonoBehaviour
 			if (CameraSettingsManager.Instance.CurrentCameraPosition != RelativeCameraPosition.Bonnet)
 			{
 				// Field of view is 45 + velocity × 1.2, clamped to 40..60, so velocity 10 gives
-				// 57. Time.deltaTime makes it hold still while paused.
-				camera.fieldOfView = Mathf.Lerp(camera.fieldOfView, Mathf.Clamp(distanceChangeDefault + GameManager.Instance.Vehicle.Velocity * distanceChangeMulti, 40, 60), Time.deltaTime * distanceChangeSpeed);
+				// 57; with no vehicle the velocity counts as 0. Time.deltaTime makes it hold still
+				// while paused.
+				camera.fieldOfView = Mathf.Lerp(camera.fieldOfView, Mathf.Clamp(distanceChangeDefault + (GameManager.Instance.Vehicle != null ? GameManager.Instance.Vehicle.Velocity : 0f) * distanceChangeMulti, 40, 60), Time.deltaTime * distanceChangeSpeed);
 			}
 			else
 			{

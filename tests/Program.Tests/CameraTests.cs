@@ -84,6 +84,17 @@ public class CameraTests : SceneTest
 	}
 
 	[Fact]
+	public void FollowsATargetWithNoVehicle()
+	{
+		Add<GameManager>();
+		var c = CarRig();
+		c.target = new GameObject("Target").transform;
+		Engine.Run(5);
+		Near(Vector3.back * 10, c.transform.position);
+		Assert.Equal(45, c.camera.fieldOfView, 2);
+	}
+
+	[Fact]
 	public void InPlaceAtOnceDistanceJumpsAndPausedMovesOnRealTime()
 	{
 		var c = Rig(out GameManager g);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using Performance;
 
 namespace AndroidTools
@@ -168,8 +169,11 @@ namespace AndroidTools
 
 			if(PluginManager.GetRemoteParameter(parameterName) != string.Empty)
 			{
-				// A value that fails to parse sets temp to 0, not the default.
-				float.TryParse(PluginManager.GetRemoteParameter(parameterName), out temp);
+				// Read invariantly; a value that fails to parse keeps the default.
+				if(!float.TryParse(PluginManager.GetRemoteParameter(parameterName), NumberStyles.Float, CultureInfo.InvariantCulture, out temp))
+				{
+					temp = startValue;
+				}
 			}
 
 			return temp;
@@ -181,7 +185,10 @@ namespace AndroidTools
 
 			if (PluginManager.GetRemoteParameter(parameterName) != string.Empty)
 			{
-				int.TryParse(PluginManager.GetRemoteParameter(parameterName), out temp);
+				if(!int.TryParse(PluginManager.GetRemoteParameter(parameterName), NumberStyles.Integer, CultureInfo.InvariantCulture, out temp))
+				{
+					temp = startValue;
+				}
 			}
 			
 			return temp;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -101,6 +102,25 @@ public class PerformanceTests : SceneTest
 		Assert.Equal(remote ? 5000 : 2200, Q.RAM_MemoryToMediumPerformance);
 		Assert.Equal(remote ? 0 : 4, PlayerPrefs.GetInt("QualitySelected"));
 		Assert.Equal(remote, Internal<bool>("RunFPSMesurement"));
+	}
+
+	[Fact]
+	public void RemoteDecimalReadsInvariantlyAndAnUnreadableValueKeepsTheDefault()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		PluginManager.RemoteParameters["MIN_FPS_TO_CHANGE_QUALITY"] = "20.5";
+		PluginManager.RemoteParameters["RAM_MEMORY_TO_SLOW_PERFORMANCE"] = "lots";
+		try
+		{
+			App();
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
+		Assert.Equal(20.5f, Q.minFPSToChangeQuality);
+		Assert.Equal(1400, Q.RAM_MemoryToSlowPerformance);
 	}
 
 	[Fact]

@@ -112,6 +112,7 @@ public class ChangeShadersOnTargetPerformance: ChangeParametersOnTargetPerforman
 
     private void OnDestroy()
     {
+        UnitySceneManager.LoadSceneFinished -= HandleLoadSceneFinished;
         if (GameManager.Instance != null)
         {
             GameManager.Instance.LevelLoaded -= HandleLevelLoaded;

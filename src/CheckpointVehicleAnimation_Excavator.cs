@@ -11,6 +11,7 @@ public class CheckpointVehicleAnimation_Excavator : CustomCheckpointVehicleAnima
 
     private void Restart() {
         excavatorAnimator.StopPlayback();
+        excavatorAnimator.Play("Idle");
     }
 
     private void Start() {

@@ -60,6 +60,8 @@ public class ToggleView : ButtonCommand
     {
 		init = false;
 			counter = 0;
+		if (views.Count == 0)
+			return;
 		CameraSettingsManager.Instance.ChangeCameraType (views [counter].cameraType);
 		// The standard camera is positioned only when the intro camera animation will not play.
 		if (views [counter].cameraType == CameraType.Standard &&

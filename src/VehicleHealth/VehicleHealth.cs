@@ -406,7 +406,10 @@ namespace VehicleHealth {
             {
                 if (GameStateRecorder.Instance.State == GameStateRecorder.RecorderState.Recording)
                 {
-                    SetBarWidth(Mathf.RoundToInt(Mathf.Lerp(lifeBar.width, desireBarWidth, Time.deltaTime * 3f)));
+                    // A step that rounds back to the current width moves one unit instead, so the
+                    // bar always reaches its target.
+                    int width = Mathf.RoundToInt(Mathf.Lerp(lifeBar.width, desireBarWidth, Time.deltaTime * 3f));
+                    SetBarWidth(width != Mathf.RoundToInt(lifeBar.width) ? width : width + (int)Mathf.Sign(desireBarWidth - width));
                 }
             }
 

@@ -225,7 +225,7 @@ public class CameraTests : SceneTest
 	[Fact]
 	public void PressWithNoViewsDoesNothing()
 	{
-		var t = Toggle(); // no Step: VehicleLoaded with no views throws (views[0])
+		var t = Toggle();
 		int raised = 0;
 		t.OnToggled += x => raised++;
 		t.GetComponent<Button>().Press();

@@ -23,8 +23,13 @@ public static class PluginManagerUtil
 {
 	public static float GetRemoteParameterFloat(RemoteParamName name, float defaultValue)
 	{
+		return GetRemoteParameterFloat(name.ToString(), defaultValue);
+	}
+
+	public static float GetRemoteParameterFloat(string name, float defaultValue)
+	{
 		float value;
-		return float.TryParse(PluginManager.GetRemoteParameter(name.ToString()), NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+		return float.TryParse(PluginManager.GetRemoteParameter(name), NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
 	}
 
 	public static int GetRemoteParameterInt(string name, int defaultValue)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Globalization;
 using Performance;
 
 namespace AndroidTools
@@ -170,10 +169,7 @@ namespace AndroidTools
 			if(PluginManager.GetRemoteParameter(parameterName) != string.Empty)
 			{
 				// Read invariantly; a value that fails to parse keeps the default.
-				if(!float.TryParse(PluginManager.GetRemoteParameter(parameterName), NumberStyles.Float, CultureInfo.InvariantCulture, out temp))
-				{
-					temp = startValue;
-				}
+				temp = PluginManagerUtil.GetRemoteParameterFloat(parameterName, startValue);
 			}
 
 			return temp;
@@ -185,10 +181,7 @@ namespace AndroidTools
 
 			if (PluginManager.GetRemoteParameter(parameterName) != string.Empty)
 			{
-				if(!int.TryParse(PluginManager.GetRemoteParameter(parameterName), NumberStyles.Integer, CultureInfo.InvariantCulture, out temp))
-				{
-					temp = startValue;
-				}
+				temp = PluginManagerUtil.GetRemoteParameterInt(parameterName, startValue);
 			}
 			
 			return temp;

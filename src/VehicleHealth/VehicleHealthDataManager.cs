@@ -258,7 +258,7 @@ namespace VehicleHealth {
 
 					foreach(VehicleType vtype in System.Enum.GetValues(typeof(VehicleType)))
 					{
-						vehiclesCurrentHealth[vtype] = GetVehicleDefaultHealth(vtype);
+						SetVehicleCurrentHealth(vtype, GetVehicleDefaultHealth(vtype));
 					}
 					
 					VehicleHealth vHealth = FindObjectOfType<VehicleHealth>();

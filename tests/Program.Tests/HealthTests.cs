@@ -175,6 +175,7 @@ public class HealthTests : SceneTest
 		else
 		{
 			Assert.Equal(90, car.health);
+			Assert.Equal(90, PlayerPrefs.GetInt("HealthToyota_Camry", 0));
 			Assert.Equal(300f, silver.width);
 		}
 	}

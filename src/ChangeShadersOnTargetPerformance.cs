@@ -93,9 +93,9 @@ public class ChangeShadersOnTargetPerformance: ChangeParametersOnTargetPerforman
         base.Awake();
     }
 
-    private void HandleLoadSceneFinished(string obj)
+    private void HandleLoadSceneFinished(string sceneName)
     {
-        if (obj == "menu")
+        if (sceneName == "menu")
         {
             LevelLoaded();
         }

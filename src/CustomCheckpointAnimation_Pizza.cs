@@ -83,7 +83,7 @@ public class CustomCheckpointAnimation_Pizza : CustomCheckpointAnimation {
         GameManager.Instance.GameStarted += Instance_GameStarted;
     }
 
-    void Instance_WaypointVisited(Waypoint arg1, bool arg2) {
+    void Instance_WaypointVisited(Waypoint waypoint, bool visitedAll) {
         CheckIfUpdateValues();
     }
 

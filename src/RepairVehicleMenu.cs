@@ -91,14 +91,14 @@ public class RepairVehicleMenu : MonoBehaviour {
 		}
 	}
 
-	void Instance_MenuClose (MenuWindow obj) {
-		if (obj.name == menuName) {
+	void Instance_MenuClose (MenuWindow menu) {
+		if (menu.name == menuName) {
 			EnableParticleSmoke = false;
 		}
 	}
 
-	void Instance_MenuOpen (MenuWindow obj) {
-		if (obj.name == menuName) {
+	void Instance_MenuOpen (MenuWindow menu) {
+		if (menu.name == menuName) {
 			repairKitButton.gameObject.SetActive (VehicleHealthDataManager.Instance.ShouldShowRepairButton_repairKit());
 
 			bool shouldShowRepairButton_coins = VehicleHealthDataManager.Instance.ShouldShowRepairButton_coins ();

@@ -141,12 +141,12 @@ namespace CustomAddons {
             }
         }
 
-        void Instance_WaypointVisited(Waypoint arg1, bool arg2) {
+        void Instance_WaypointVisited(Waypoint waypoint, bool visitedAll) {
             // Once every waypoint is visited and no GameFinishMonitor is present, this checkpoint
             // plays the end-game animation itself, and its own cutscene is not finished.
             if (WaypointManager.Instance.VisitedAll && FindObjectOfType<GameFinishMonitor>() == null) {
                 GameManager.Instance.PlayEndGameAnimation();
-            }else if (arg1.Index == Index) {
+            }else if (waypoint.Index == Index) {
                 FinishAniation();
             }
         }
@@ -229,8 +229,8 @@ namespace CustomAddons {
             }
         }
 
-        void Instance_StateChanged(GameStateRecorder.RecorderState obj) {
-            if(obj == GameStateRecorder.RecorderState.Recording) {
+        void Instance_StateChanged(GameStateRecorder.RecorderState state) {
+            if(state == GameStateRecorder.RecorderState.Recording) {
                 // Waypoints already behind the player are shown as finished after a rewind; the
                 // active one and those after it are reset once the game has started.
                 if (WaypointManager.Instance.ActiveWaypointIndex > Index) {

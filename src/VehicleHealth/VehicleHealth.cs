@@ -185,11 +185,11 @@ namespace VehicleHealth {
             }
         }
 
-        void Instance_VehicleHealthUpdated(VehicleType arg1, int arg2)
+        void Instance_VehicleHealthUpdated(VehicleType updatedType, int updatedHealth)
         {
-            if (arg1 == vehicleType)
+            if (updatedType == vehicleType)
             {
-                health = arg2;
+                health = updatedHealth;
                 UpdateLifeBar(true);
             }
         }

@@ -69,9 +69,9 @@ namespace VehicleHealth {
 			UpdateVehicleInfo();
 		}
 
-		void MenuManager_Instance_MenuOpen (MenuWindow obj)
+		void MenuManager_Instance_MenuOpen (MenuWindow menu)
 		{
-			if(obj.name=="EndGameMenu")
+			if(menu.name=="EndGameMenu")
 			{
 				UpdateVehicleInfo();
 			}
@@ -128,7 +128,7 @@ namespace VehicleHealth {
 			VehicleHealthDataManager.Instance.VehicleHealthUpdated += Instance_VehicleHealthUpdated;
 		}
 		
-		void Instance_VehicleHealthUpdated (VehicleType arg1, int arg2)
+		void Instance_VehicleHealthUpdated (VehicleType updatedType, int updatedHealth)
 		{
 			UpdateVehicleInfo();
 		}

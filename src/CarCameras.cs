@@ -224,14 +224,14 @@ public class CarCameras : MonoBehaviour
 	/// <summary>
 	/// Wraps by 360 only once before clamping, so 370 becomes 10.
 	/// </summary>
-	private static float ClampAngle(float yawAngle, float min, float max)
+	private static float ClampAngle(float angle, float min, float max)
 	{
-		if (yawAngle < -360)
-			yawAngle += 360;
-		if (yawAngle > 360)
-			yawAngle -= 360;
+		if (angle < -360)
+			angle += 360;
+		if (angle > 360)
+			angle -= 360;
 
-		return Mathf.Clamp(yawAngle, min, max);
+		return Mathf.Clamp(angle, min, max);
 	}
 
 	public void SetInPlaceImmediately()

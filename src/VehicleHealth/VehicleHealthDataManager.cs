@@ -149,7 +149,7 @@ namespace VehicleHealth {
 		{
 			PluginManager.PluginManagerIsReadyEvent -= this.InitVehicleHealthValuesRemote;
 
-			int repairVal;
+			int remoteHealth;
 
 			IAP.StoreManager.Instance.InAppPurchuaseSuccess += Instance_InAppPurchuaseSuccess;
 			IAP.StoreManager.Instance.RestoreSuccess += CheckIAPs;
@@ -165,11 +165,11 @@ namespace VehicleHealth {
 				
 				// Only a positive remote value replaces the default; a missing value or one that
 				// is zero or less keeps the built-in number.
-				repairVal = PluginManagerUtil.GetRemoteParameterInt(paramName, -1);
-				if(repairVal>0)
+				remoteHealth = PluginManagerUtil.GetRemoteParameterInt(paramName, -1);
+				if(remoteHealth>0)
 				{
-					vehiclesDefaultHealth[vtype] = repairVal;
-					Debug.Log(">>>>>>>>>> TVP >>>>>>>>  overwrite vehicle Default Health : " + paramName +  "    >>>> Health: " + repairVal);
+					vehiclesDefaultHealth[vtype] = remoteHealth;
+					Debug.Log(">>>>>>>>>> TVP >>>>>>>>  overwrite vehicle Default Health : " + paramName +  "    >>>> Health: " + remoteHealth);
 				}
 				else
 				{

@@ -46,7 +46,7 @@ namespace VehicleHealth {
                 // Below 30% health the forward throttle drops to that vehicle type's cap and
                 // reverse is halved. At or above 30% both return to the global values. Types
                 // missing from the table keep their current forward limit.
-                if ((float)health / defaultHealth <= decreaseThrottleBelow && !VehicleHealthDataManager.Instance.isDemageDisabled)
+                if (health / defaultHealth <= decreaseThrottleBelow && !VehicleHealthDataManager.Instance.isDemageDisabled)
                 {
                     if (damegeCarMaxThrottle.TryGetValue(vehicleType, out maxThrottleDamageCar))
                     {
@@ -146,7 +146,7 @@ namespace VehicleHealth {
 
             // rate must be set before SetVehicleHealth and LoadHealthBar, because bar width, smoke
             // level and animation all read it.
-            rate = (float)health / defaultHealth;
+            rate = health / defaultHealth;
             SetVehicleHealth(health);
 
             LoadHealthBar();
@@ -225,7 +225,7 @@ namespace VehicleHealth {
 
         void UpdateLifeBar(bool anim = false)
         {
-            rate = (float)health / defaultHealth;
+            rate = health / defaultHealth;
 
             // Width is proportional to health but never below lifeBar_min, so even a dead car
             // shows a sliver of bar.

@@ -509,7 +509,7 @@ namespace VehicleHealth {
 				Debug.Log(">>>>>>>>>> TVP >>>>>>>> REPAIR_WITH_COINS_COST: " + PluginManagerUtil.GetRemoteParameterFloat(RemoteParamName.REPAIR_WITH_COINS_COST, 0.2f) +  "   >>>>>>>"+ VehiclePrice);
 				// The cost is the vehicle price times a remote factor of 0.2 by default: for
 				// example, 4000 * 0.2 = 800 coins. Unpriced vehicles cost 999.
-				return Mathf.RoundToInt((float)VehiclePrice * PluginManagerUtil.GetRemoteParameterFloat(RemoteParamName.REPAIR_WITH_COINS_COST, 0.2f));
+				return Mathf.RoundToInt(VehiclePrice * PluginManagerUtil.GetRemoteParameterFloat(RemoteParamName.REPAIR_WITH_COINS_COST, 0.2f));
 			}
 			else
 			{

@@ -212,7 +212,7 @@ namespace CustomAddons {
             if (elementParameters != null) {
                 for (int i = 0; i < transformsToSave.Length; i ++) {
 
-                    TransformValue trVal = new TransformValue();
+                    TransformValue trVal;
                     // Transforms with no saved entry keep their scene values.
                     if (elementParameters[GetTransName(i)] == null) {
                         continue;
